@@ -1,0 +1,12 @@
+using Script;
+using UnityEngine;
+
+public class BuffX : Buff
+{
+    protected override void AddBuff()
+    {
+        var a = FindAnyObjectByType<GameController>().Damage;
+        // Multiplies pending damage by 1.5, truncated: 5 becomes 7.
+        FindAnyObjectByType<GameController>().Damage = (int)(a * 1.5f);
+    }
+}
