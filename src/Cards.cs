@@ -2,45 +2,54 @@ using Script;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Bonus card chosen by clicking while hovered.
-/// </summary>
-public class Cards : MonoBehaviour
+namespace Script
 {
-    public string Text;
-    public Text TextUI;
-
-    public int State;
-
-    public GameController GameController;
-
-    public bool IsHover;
-
-    void Start()
+    /// <summary>
+    /// Bonus card chosen by clicking while hovered.
+    /// </summary>
+    public class Cards : MonoBehaviour
     {
-        GameController = FindFirstObjectByType<GameController>();
-    }
-    void Update()
-    {
-        TextUI.text = Text;
-
-        // Clicks are read in Update through the hover flag rather than via OnMouseDown.
-        if(IsHover && Input.GetMouseButtonDown(0)) {
-            GameController.AddCard(this);
+        public enum textState
+        {
+            jellowMove, doubleDamage, addDouble, multiplyJellow, speedBonus, bonusSaver, multiplyDamage, redAddHealth,
+            redDouble
         }
-    }
 
-    private void OnMouseEnter()
-    {
-        // Requires a child named Highlight, or Find returns null and this throws.
-        transform.Find("Highlight").gameObject.SetActive(true);
-        IsHover = true;
-    }
+        public string Text;
+        public Text TextUI;
 
-    private void OnMouseExit()
-    {
-        transform.Find("Highlight").gameObject.SetActive(false);
-        IsHover = false;
+        public textState State;
 
+        public GameController GameController;
+
+        public bool IsHover;
+
+        void Start()
+        {
+            GameController = FindFirstObjectByType<GameController>();
+        }
+        void Update()
+        {
+            TextUI.text = Text;
+
+            // Clicks are read in Update through the hover flag rather than via OnMouseDown.
+            if(IsHover && Input.GetMouseButtonDown(0)) {
+                GameController.AddCard(this);
+            }
+        }
+
+        private void OnMouseEnter()
+        {
+            // Requires a child named Highlight, or Find returns null and this throws.
+            transform.Find("Highlight").gameObject.SetActive(true);
+            IsHover = true;
+        }
+
+        private void OnMouseExit()
+        {
+            transform.Find("Highlight").gameObject.SetActive(false);
+            IsHover = false;
+
+        }
     }
 }

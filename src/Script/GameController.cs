@@ -23,7 +23,12 @@ namespace Script
         /// <summary>
         /// Values used here: 0 playing, 1 choosing a card, 2 game over, 3 paused, 4 won.
         /// </summary>
-        public int State = 0;
+        public enum EState
+        {
+            Game, Card, GameOver, Pause, Win
+        }
+
+        public EState State = 0;
         public List<Cards> SelectCards = new List<Cards>();
 
 
@@ -141,7 +146,7 @@ namespace Script
             LevelText.text = Level.ToString();
             SpeedText.text = BuffController.Speed.ToString();
 
-            if (State == 2)
+            if (State == EState.GameOver)
             {
                 GameOverUI.gameObject.SetActive(true);
             }
@@ -156,7 +161,7 @@ namespace Script
                 
                 PauseUI.gameObject.SetActive(true);
                 Time.timeScale = 0;
-                State = 3;
+                State = EState.Pause;
             }
 
             // ShowBonus already wins at level 4, so this check catches a level raised past 4 by
@@ -216,13 +221,13 @@ namespace Script
 
         public void GameOver()
         {
-            State = 2;
+            State = EState.GameOver;
             GridBuilder.Hidden();
         }
 
         public void Win()
         {
-            State = 4;
+            State = EState.Win;
             
             // AddCard may already have destroyed the bonus, so it is checked first.
             if(CurrentBonus != null && !Unity.VisualScripting.UnityObjectUtility.IsDestroyed(CurrentBonus))
@@ -259,7 +264,7 @@ namespace Script
 
                 if (Health <= 0)
                 {
-                    State = 2;
+                    State = EState.GameOver;
                     GridBuilder.Hidden();
                 }
             }
@@ -399,7 +404,7 @@ namespace Script
         /// </summary>
         public void ShowBonus()
         {
-            State = 1;
+            State = EState.Card;
 
             if (Level == 4)
             {
