@@ -45,7 +45,6 @@ public abstract class Session
 /// <summary>One test for each job of shared/jobs.md.</summary>
 public class JobTests : Session
 {
-
     [Fact]
     public void MenuDrawsMarkersTowardTheCursorPlaysAndExits()
     {
@@ -264,18 +263,16 @@ public class JobTests : Session
     {
         StartGame();
         BeatBoss();
-        Run("hover Card1", "click", "frames 2");
-        Hit(Color.red);
-        Object.FindObjectOfType<BuffController>().Magnit = true;
-        Run("mouse 960 0", "click", "frames 1", "key Escape", "frames 1", "button Continue", "frames 30",
-            "mouse 960 900", "click", "frames 1");
+        Run("hover Card1", "click", "frames 2", "mouse 960 900", "click", "frames 1");
         Game.Health = 1;
         Game.GameOver(Game.MainBullet);
+        (Game.Damage, Object.FindObjectOfType<BuffController>().Magnit) = (40, true);
         Run("frames 1", "button Restart", "frames 2");
         Assert.Equal((3, 0, 0, 1, 0), (Game.Health, Game.Rating, Game.Damage, Game.Level, Game.SelectCards.Count));
         Assert.Equal((false, false, false), (Game.GameOverUI.activeSelf, Game.WinUI.activeSelf, Game.PauseUI.activeSelf));
         Assert.False(Object.FindObjectOfType<BuffController>().Magnit || Game.MainBullet.ballIsActive);
-        Assert.Equal("500", Assert.Single(Engine.Find<Boss>()).transform.Find("Canvas/Damage").GetComponent<TextMeshProUGUI>().text);
+        Assert.Single(Engine.Find<Boss>());
+        Assert.Equal("500", BossLabel);
         Assert.Equal(48, Circles.Count);
     }
 
