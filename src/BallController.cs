@@ -163,7 +163,7 @@ public class BallController : MonoBehaviour
         {
             var bomm = Instantiate(Bomb, collision.contacts[0].point, Unity.Mathematics.quaternion.identity).gameObject;
 
-            Destroy(bomm, 1000);
+            Destroy(bomm, 1);
 
             // The accumulated damage is spent on the boss, added to Rating, then reset to zero.
             collision.gameObject.GetComponent<Boss>().Damage -= GameController.Damage;
