@@ -28,7 +28,7 @@ namespace Script
             Game, Card, GameOver, Pause, Win
         }
 
-        public EState State = 0;
+        public EState State = EState.Game;
         public List<Cards> SelectCards = new List<Cards>();
 
 
@@ -133,7 +133,7 @@ namespace Script
             BuffController.Clear();
 
             SelectCards = new List<Script.Cards>();
-            State = 0;
+            State = EState.Game;
 
             StartGame();
         }
@@ -179,7 +179,7 @@ namespace Script
         {
             SelectCards.Add(card);
             Destroy(CurrentBonus.gameObject);
-            State = 0;
+            State = EState.Game;
             Level++;
 
             StartGame();
@@ -187,14 +187,14 @@ namespace Script
 
         public void Continue()
         {
-            State = 0;
+            State = EState.Game;
             PauseUI.gameObject.SetActive(false);
             Time.timeScale = 1;
         }
 
         public void StartGame()
         {
-            State = 0;
+            State = EState.Game;
             Time.timeScale = 1;
 
             GridBuilder.GenerateCircle();
