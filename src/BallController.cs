@@ -161,7 +161,7 @@ public class BallController : MonoBehaviour
 
         if (collision.gameObject.tag == "Boss")
         {
-            var bomm = Instantiate(Bomb, collision.contacts[0].point, Unity.Mathematics.quaternion.identity).gameObject;
+            var bomm = Instantiate(Bomb, collision.contacts[0].point, Quaternion.identity);
 
             Destroy(bomm, 1);
 
@@ -191,7 +191,7 @@ public class BallController : MonoBehaviour
             else
             {
                 Level = 1;
-                color = collision.gameObject.GetComponent<Circle>().Color;
+                color = circle.Color;
              
             }
             // Score is taken after Level is updated, so it sees the current combo.

@@ -63,15 +63,6 @@ public class GridBuilder : MonoBehaviour
         }
         balls = new List<Circle>();
 
-        Vector3 mousePosition = Input.mousePosition;
-        mousePosition = Camera.main.ScreenToWorldPoint(mousePosition);
-
-        mousePosition.z = transform.position.z;
-
-
-        var GameRline = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width - 300, Screen.height, mousePosition.z));
-      
-
         var randomColor = new Color[]
         {
             Color.blue,
@@ -95,19 +86,11 @@ public class GridBuilder : MonoBehaviour
     /// </summary>
     private void CreateBall(float x, float y, float size, Color color) {
         circle.transform.localScale = new Vector3(size / 10f, size / 10f);
-      
-        var bounds = circle.GetComponent<Renderer>().bounds;
-        var extends = bounds.extents;
-
-        foreach (var ball in balls)
-        {             
-            var xterik = ball.transform.position.x + ball.Width;
-        }
 
         var cx = Instantiate(circle, this.gameObject.transform);
         cx.transform.localScale = new Vector3(size / 10f, size / 10f);
 
-        bounds = cx.GetComponent<Renderer>().bounds;
+        var bounds = cx.GetComponent<Renderer>().bounds;
         var extends2 = bounds.extents;
 
         cx.Width = extends2.x;

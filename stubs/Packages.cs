@@ -108,12 +108,6 @@ namespace Unity.Mathematics
 
         public float NextFloat(float min, float max) => min + (max - min) * (Next() >> 8) / (float)(1 << 24);
     }
-
-    public struct quaternion
-    {
-        public static quaternion identity => default;
-        public static implicit operator Quaternion(quaternion q) => Quaternion.identity;
-    }
 }
 
 namespace Unity.VisualScripting
