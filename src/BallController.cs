@@ -47,8 +47,8 @@ public class BallController : MonoBehaviour
 
             // Speed is rescaled every physics step so bounces never change it; with Speed 0 the
             // magnitude is 7, each Speed point adds 1.
-            var normilizedvelocity = rb.velocity.normalized * ((0.7f + (0.1f * BuffController.Speed)) * 10);
-            rb.velocity = normilizedvelocity;
+            var normalizedVelocity = rb.velocity.normalized * ((0.7f + (0.1f * BuffController.Speed)) * 10);
+            rb.velocity = normalizedVelocity;
 
             // A velocity with a zero axis would bounce straight along one line forever, so that
             // axis is forced to 10.
@@ -161,9 +161,9 @@ public class BallController : MonoBehaviour
 
         if (collision.gameObject.tag == "Boss")
         {
-            var bomm = Instantiate(Bomb, collision.contacts[0].point, Quaternion.identity);
+            var bomb = Instantiate(Bomb, collision.contacts[0].point, Quaternion.identity);
 
-            Destroy(bomm, 1);
+            Destroy(bomb, 1);
 
             // The accumulated damage is spent on the boss, added to Rating, then reset to zero.
             collision.gameObject.GetComponent<Boss>().Damage -= GameController.Damage;

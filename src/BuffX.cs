@@ -5,8 +5,8 @@ public class BuffX : Buff
 {
     protected override void AddBuff()
     {
-        var a = FindAnyObjectByType<GameController>().Damage;
+        var damage = FindAnyObjectByType<GameController>().Damage;
         // Multiplies pending damage by 1.5, truncated: 5 becomes 7.
-        FindAnyObjectByType<GameController>().Damage = (int)(a * 1.5f);
+        FindAnyObjectByType<GameController>().Damage = (int)(damage * 1.5f);
     }
 }

@@ -87,32 +87,32 @@ public class GridBuilder : MonoBehaviour
     private void CreateBall(float x, float y, float size, Color color) {
         circle.transform.localScale = new Vector3(size / 10f, size / 10f);
 
-        var cx = Instantiate(circle, this.gameObject.transform);
-        cx.transform.localScale = new Vector3(size / 10f, size / 10f);
+        var newCircle = Instantiate(circle, this.gameObject.transform);
+        newCircle.transform.localScale = new Vector3(size / 10f, size / 10f);
 
-        var bounds = cx.GetComponent<Renderer>().bounds;
-        var extends2 = bounds.extents;
+        var bounds = newCircle.GetComponent<Renderer>().bounds;
+        var extents = bounds.extents;
 
-        cx.Width = extends2.x;
-        cx.Color = color;
+        newCircle.Width = extents.x;
+        newCircle.Color = color;
         // Odd rows shift one unit right to stagger the grid.
-        var xt = y % 2 == 0 ? 1 : 2; 
+        var rowOffset = y % 2 == 0 ? 1 : 2; 
         // Both ranges have equal bounds, so spacing is fixed at 1.5 horizontally and 1 vertically.
-        cx.transform.position = new Vector3(xt + x * _random.NextFloat(1.5f, 1.5f) + this.gameObject.transform.position.x, -y * _random.NextFloat(1, 1) + this.gameObject.transform.position.y);
+        newCircle.transform.position = new Vector3(rowOffset + x * _random.NextFloat(1.5f, 1.5f) + this.gameObject.transform.position.x, -y * _random.NextFloat(1, 1) + this.gameObject.transform.position.y);
        
         var mousePosition = Input.mousePosition;
         mousePosition = Camera.main.ScreenToWorldPoint(mousePosition);
 
         mousePosition.z = transform.position.z;
         // World x of the screen's right edge minus 300 pixels; circles past it are discarded.
-        var GameRline = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width - 300, Screen.height, mousePosition.z));
+        var rightEdge = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width - 300, Screen.height, mousePosition.z));
 
-        if(GameRline.x < cx.gameObject.transform.position.x){                    
-            Destroy(cx.gameObject);
+        if(rightEdge.x < newCircle.gameObject.transform.position.x){                    
+            Destroy(newCircle.gameObject);
             return;
         }
 
-        balls.Add(cx);
+        balls.Add(newCircle);
     }
 
     /// <summary>
@@ -139,16 +139,16 @@ public class GridBuilder : MonoBehaviour
     /// </summary>
     public void SetColors(Color color)
     {
-        Circle a = null;
+        Circle target = null;
 
-        var q = balls.Where(x=> x.Color != color).Where(x=> !x.IsDestroyed());
+        var candidates = balls.Where(x=> x.Color != color).Where(x=> !x.IsDestroyed());
 
-        if(q.Count() > 0) {
-            a = q.ElementAt(_random.NextInt(0, q.Count()));
+        if(candidates.Count() > 0) {
+            target = candidates.ElementAt(_random.NextInt(0, candidates.Count()));
         }
 
-        if(a != null) {
-            a.Color = Color.yellow;
+        if(target != null) {
+            target.Color = Color.yellow;
         }
        
     }
@@ -158,21 +158,21 @@ public class GridBuilder : MonoBehaviour
     /// </summary>
     public void AddHealth(int h)
     {
-        Circle a = null;
+        Circle target = null;
 
-        var q = balls.Where(x => !x.IsDestroyed());
+        var candidates = balls.Where(x => !x.IsDestroyed());
 
-        if (q.Count() > 0)
+        if (candidates.Count() > 0)
         {
-            a = q.ElementAt(_random.NextInt(0, q.Count()));
+            target = candidates.ElementAt(_random.NextInt(0, candidates.Count()));
         }
 
-        if (a == null) { 
+        if (target == null) { 
             return;
         }
 
-        a.Health += h; 
-        a.MaxHealth += h;
+        target.Health += h; 
+        target.MaxHealth += h;
     }
 
     private void Generate()
@@ -199,10 +199,10 @@ public class GridBuilder : MonoBehaviour
                     // Roughly one block in five carries a buff and shows its highlight.
                     if (_random.NextInt(0, 5) == 4)
                     {
-                        var s = block.gameObject.transform.Find("Highlight");
+                        var highlight = block.gameObject.transform.Find("Highlight");
 
                         block.Buff = 1;
-                        s.gameObject.SetActive(true);
+                        highlight.gameObject.SetActive(true);
                     }
                 }
             }
@@ -236,9 +236,9 @@ public class GridBuilder : MonoBehaviour
         // Game ends when no circles remain and the ball is resting on the paddle.
         if (_gameController.State == GameController.EState.Game && !_ball.ballIsActive)
         {
-            var a = balls.Where(x => !x.IsDestroyed()).Count();
+            var liveCircles = balls.Where(x => !x.IsDestroyed()).Count();
 
-            if (a == 0)
+            if (liveCircles == 0)
             {
                 _gameController.GameOver();
             }

@@ -32,15 +32,15 @@ public class Player : MonoBehaviour
             mousePosition.z = transform.position.z;
 
             var bounds = _player.GetComponent<Renderer>().bounds;
-            var extends = bounds.extents;
+            var extents = bounds.extents;
 
-            var minxp = Camera.main.ScreenToWorldPoint(new Vector3(0f, 0, mousePosition.z));
-            var GameRline = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width - 300, Screen.height, mousePosition.z));
+            var leftEdge = Camera.main.ScreenToWorldPoint(new Vector3(0f, 0, mousePosition.z));
+            var rightEdge = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width - 300, Screen.height, mousePosition.z));
 
             // Clamped so the whole sprite stays between the left screen edge and the right
             // play-area edge 300 pixels from the screen's right side.
-            var ktx = Mathf.Clamp(mousePosition.x, minxp.x + extends.x, GameRline.x - extends.x);
-            transform.position = new Vector3(ktx, transform.position.y);
+            var clampedX = Mathf.Clamp(mousePosition.x, leftEdge.x + extents.x, rightEdge.x - extents.x);
+            transform.position = new Vector3(clampedX, transform.position.y);
         }
     }
 

@@ -12,14 +12,14 @@ public class RightWall : MonoBehaviour
         mousePosition = Camera.main.ScreenToWorldPoint(mousePosition);
         mousePosition.z = transform.position.z;
         var bounds = GetComponent<Renderer>().bounds;
-        var extends = bounds.extents;
+        var extents = bounds.extents;
 
 
-        var mxp = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width - 300, Screen.height, mousePosition.z));
+        var rightEdge = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width - 300, Screen.height, mousePosition.z));
        
         // Offset by half its width so its inner face lines up with the 300-pixel boundary that
         // Player and GridBuilder also use.
-        transform.position = new Vector3(mxp.x + extends.x, transform.position.y, transform.position.z);
+        transform.position = new Vector3(rightEdge.x + extents.x, transform.position.y, transform.position.z);
     }
 
 }

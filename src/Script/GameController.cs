@@ -295,11 +295,11 @@ namespace Script
                 {
                     for (int i = 0; i < 2; i++)
                     {
-                        var b = Instantiate(Bullet, ball.transform.position, Quaternion.identity);
-                        b.color = Color.red;
-                        b.Level = ball.Level;
-                        b.IsTemp = true;
-                        var rb = b.GetComponent<Rigidbody2D>();
+                        var extraBall = Instantiate(Bullet, ball.transform.position, Quaternion.identity);
+                        extraBall.color = Color.red;
+                        extraBall.Level = ball.Level;
+                        extraBall.IsTemp = true;
+                        var rb = extraBall.GetComponent<Rigidbody2D>();
 
                         // insideUnitCircle may return a short vector, so the impulse strength
                         // varies between 0 and 1.
@@ -367,14 +367,14 @@ namespace Script
                 {
                     // The sum of 10 × i up to MaxHealth: a red circle with MaxHealth 2 gives 10 +
                     // 20 = 30.
-                    int b = 0;
+                    int reward = 0;
 
                     for (int i = 1; i <= circle.MaxHealth; i++)
                     {
-                        b += i * 10;
+                        reward += i * 10;
                     }
                     
-                    return b;
+                    return reward;
                 }
             }
 
